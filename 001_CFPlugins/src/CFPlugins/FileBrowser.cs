@@ -21,9 +21,9 @@ namespace CFPlugins
 
         const string PluginName = "CFPOCKETGIS";
         const string PluginDialogName = "FILEBROWSER";
-        const string PluginPath = "plugins\\CFPOCKETGIS\\";
-        const string PluginPathSkins = "plugins\\CFPOCKETGIS\\Skins\\";
-        const string PluginPathLanguages = "plugins\\CFPOCKETGIS\\Languages\\";
+        const string PluginPath = "plugins/CFPOCKETGIS/";
+        const string PluginPathSkins = "plugins/CFPOCKETGIS/Skins/";
+        const string PluginPathLanguages = "plugins/CFPOCKETGIS/Languages/";
 
         #endregion
 
@@ -144,7 +144,7 @@ namespace CFPlugins
                 // Index 0 is left null so files show no arrow; folders use index 1, the forward
                 // image, as set in UpdateList.
                 f_Images.Add(null);
-                f_Images.Add(Image.FromFile(PluginPathSkins + currentSkin + "\\Forward.png"));
+                f_Images.Add(Image.FromFile(PluginPathSkins + currentSkin + "/Forward.png"));
 
                 MAINPANEL.ListImages = f_Images;
 
@@ -156,9 +156,8 @@ namespace CFPlugins
                 vinfo vi;
                 foreach (DriveInfo ddi in di)
                 {
-                    // Each drive root name, such as "C:\", must parse as an absolute Uri or the
-                    // whole init falls into the catch.
-                    vi = new vinfo(new Uri(ddi.Name));
+                    // Each drive root name, such as "C:\" or "/", is taken as it is written.
+                    vi = new vinfo(new Uri(ddi.Name, UriKind.RelativeOrAbsolute));
                     tmpimages.Add(vi.LargeIcon.ToBitmap());
                     vis.Add(vi.VolumeType.ToString());
                 }
@@ -180,9 +179,9 @@ namespace CFPlugins
                 CF_clearControls();
                 string skinfolder = PluginPathSkins + currentSkin;
 
-                CF_initSkin(skinfolder + "\\skin.xml");
+                CF_initSkin(skinfolder + "/skin.xml");
 
-                CF_loadImages(skinfolder + "\\FileBrowser_off.png", skinfolder + "\\FileBrowser_down.png");
+                CF_loadImages(skinfolder + "/FileBrowser_off.png", skinfolder + "/FileBrowser_down.png");
                 ScalePlugin();
                 CF_createListView("MAINPANEL", MAINPANEL);
 

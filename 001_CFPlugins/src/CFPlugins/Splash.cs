@@ -24,9 +24,9 @@ namespace CFPlugins
 
         const string PluginName = "CFPOCKETGIS";
         const string PluginDialogName = "SPLASH";
-        const string PluginPath = "plugins\\CFPOCKETGIS\\";
-        const string PluginPathSkins = "plugins\\CFPOCKETGIS\\Skins\\";
-        const string PluginPathLanguages = "plugins\\CFPOCKETGIS\\Languages\\";
+        const string PluginPath = "plugins/CFPOCKETGIS/";
+        const string PluginPathSkins = "plugins/CFPOCKETGIS/Skins/";
+        const string PluginPathLanguages = "plugins/CFPOCKETGIS/Languages/";
 
         #endregion
 
@@ -121,9 +121,9 @@ namespace CFPlugins
                 CF_clearControls();
                 string skinfolder = PluginPathSkins + currentSkin;
 
-                CF_initSkin(skinfolder + "\\skin.xml");
+                CF_initSkin(skinfolder + "/skin.xml");
 
-                CF_loadImages(skinfolder + "\\Splash_off.png", skinfolder + "\\Splash_down.png");
+                CF_loadImages(skinfolder + "/Splash_off.png", skinfolder + "/Splash_down.png");
                 ScalePlugin();
 
                 // Controls

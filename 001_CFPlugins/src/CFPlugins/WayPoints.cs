@@ -17,9 +17,9 @@ namespace CFPlugins
         //Set Plugin Name and Path
         private const string PluginName = "CFPOCKETGIS";
         private const string PluginDialogName = "WAYPOINTS";
-        private const string PluginPath = @"plugins\" + PluginName + @"\";
-        private const string PluginPathSkins = @"plugins\" + PluginName + @"\Skins\";
-        private const string PluginPathLanguages = @"plugins\" + PluginName + @"\Languages\";
+        private const string PluginPath = "plugins/" + PluginName + "/";
+        private const string PluginPathSkins = "plugins/" + PluginName + "/Skins/";
+        private const string PluginPathLanguages = "plugins/" + PluginName + "/Languages/";
 
         //Controls
         private CFControls.skinListbox LBWAYPOINTS;
@@ -118,11 +118,11 @@ namespace CFPlugins
                 string fullSkinPath = PluginPathSkins + currentSkin; //quick shortcut, not required
 
                 //load the skin for the current screen only, '\\skin.xml' not required
-                CF_initSkin(fullSkinPath + "\\skin.xml");
+                CF_initSkin(fullSkinPath + "/skin.xml");
 
                 //load bg image and maybe down effect.
-                CF_loadImages(fullSkinPath + "\\Waypoints_off.png",
-                              fullSkinPath + "\\Waypoints_down.png");
+                CF_loadImages(fullSkinPath + "/Waypoints_off.png",
+                              fullSkinPath + "/Waypoints_down.png");
 
                 //this scales and positions the form so it comes up centered
                 ScalePlugin();
@@ -225,8 +225,6 @@ namespace CFPlugins
                 if (dr == DialogResult.OK)
                 {
                     string path = fbrowser.ResultData;
-                    // The stream and the reader are never closed here, so the file stays open
-                    // until they are finalized.
                     FileStream fstream = new FileStream(path, FileMode.Open, FileAccess.Read);
                     StreamReader sreader = new StreamReader(fstream);
 
@@ -282,6 +280,13 @@ namespace CFPlugins
                     {
                         CFPOCKETGIS.WriteLog(ex.Message);
                         CF_systemDisplayDialog(CF_Dialogs.OkBox, TranslateText("ERRORREADINGFILE"));
+                    }
+                    finally
+                    {
+                        sreader.Close();
+                        sreader.Dispose();
+                        fstream.Close();
+                        fstream.Dispose();
                     }
 
                 }

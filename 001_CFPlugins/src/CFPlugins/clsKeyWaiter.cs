@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Threading;
-using Microsoft.DirectX.AudioVideoPlayback;
 using System.Web;
 
 namespace CFPlugins
