@@ -20,6 +20,12 @@ namespace PipeServer {
         NextManeuvre,
         PvorotNumBlocks,
         ConnectionEvent,
-        JamsLoaded
+        JamsLoaded,
+        SearchString,
+        CalibrateSearch,
+        RouteCancel,
+        AddressesCleared,
+        AddressesItem,
+        AddressesPopulated
     };
 }
