@@ -11,11 +11,7 @@ public class FileBrowserTests
     FileBrowser Browse(string folder, FileBrowserMode mode, params System.Action<Form>[] steps)
     {
         FileBrowser browser = new FileBrowser("Title", folder, mode, ".wps", false, false);
-        Ui.Run(() =>
-        {
-            browser.CF_pluginInit();
-            browser.ShowDialog();
-        }, steps);
+        Ui.Show(browser, steps);
         return browser;
     }
 

@@ -16,11 +16,7 @@ public class SearchTests
         var list = new List<PointD>();
         var editor = new WayPoints(list);
         string[] addresses = null, rows = null;
-        string sent = Ui.Sent(() => Ui.Run(() =>
-        {
-            editor.CF_pluginInit();
-            editor.ShowDialog();
-        },
+        string sent = Ui.Sent(() => Ui.Show(editor,
         f => Ui.Click(f, "BTNFROMSEARCH"),
         f => Ui.Click(f, "BTNOK"),
         f => Ui.Click(f, "BTNKEYBOARD"), Ui.Answer("Tverskaya"),

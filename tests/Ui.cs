@@ -20,6 +20,18 @@ static class Ui
         Directory.CreateDirectory(CFPlugins.CFPOCKETGIS.FavouritesPath);
     }
 
+    /// <summary>Opens a dialog of the plug-in as the plug-in does: CF_pluginInit, then modal.</summary>
+    public static DialogResult Show(centrafuse.Plugins.CFDialog dialog, params Action<Form>[] steps)
+    {
+        DialogResult result = DialogResult.None;
+        Run(() =>
+        {
+            dialog.CF_pluginInit();
+            result = dialog.ShowDialog();
+        }, steps);
+        return result;
+    }
+
     public static void Run(Action start, params Action<Form>[] steps)
     {
         Exception error = null;

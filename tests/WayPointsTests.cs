@@ -16,11 +16,7 @@ public class WayPointsTests
     static WayPoints Edit(List<PointD> list, params Action<Form>[] steps)
     {
         WayPoints editor = new WayPoints(list);
-        Ui.Run(() =>
-        {
-            editor.CF_pluginInit();
-            editor.ShowDialog();
-        }, steps);
+        Ui.Show(editor, steps);
         return editor;
     }
 
@@ -110,13 +106,8 @@ public class WayPointsTests
     public void SplashClosesWithOkAfterFiveTicks()
     {
         Splash splash = new Splash(Enumerable.Repeat("line", 6).ToList());
-        DialogResult result = DialogResult.None;
         var watch = System.Diagnostics.Stopwatch.StartNew();
-        Ui.Run(() =>
-        {
-            splash.CF_pluginInit();
-            result = splash.ShowDialog();
-        });
+        DialogResult result = Ui.Show(splash);
 
         Assert.Equal(DialogResult.OK, result);
         Assert.InRange(watch.ElapsedMilliseconds, 4500, 15000);
