@@ -13,11 +13,14 @@ using Xunit;
 /// </summary>
 static class Ui
 {
+    /// <summary>The plug-in's favourites folder; reading it first readies the working folder.</summary>
+    public static readonly string Favourites = CFPlugins.CFPOCKETGIS.FavouritesPath;
+
     static Ui()
     {
         // The plug-in finds its skins and languages under plugins/ in the working folder.
         Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-        Directory.CreateDirectory(CFPlugins.CFPOCKETGIS.FavouritesPath);
+        Directory.CreateDirectory(Favourites);
     }
 
     /// <summary>Opens a dialog of the plug-in as the plug-in does: CF_pluginInit, then modal.</summary>

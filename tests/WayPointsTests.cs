@@ -23,7 +23,7 @@ public class WayPointsTests
     [Fact]
     public void AddsPointsFromCoordinatesSavesAndLoadsThemBack()
     {
-        File.Delete(Path.Combine(CFPOCKETGIS.FavouritesPath, "job.wps"));
+        File.Delete(Path.Combine(Ui.Favourites, "job.wps"));
         var saved = new List<PointD>();
         Edit(saved,
             f => Ui.Click(f, "BTNFROMCOORD"), Ui.Answer("55.751244#37.618423"),
@@ -71,7 +71,7 @@ public class WayPointsTests
     [Fact]
     public void SavedRouteAddsItsFirstPointInDegreesAndCancelsTheRoute()
     {
-        File.WriteAllLines(Path.Combine(CFPOCKETGIS.FavouritesPath, "home.lm3"),
+        File.WriteAllLines(Path.Combine(Ui.Favourites, "home.lm3"),
             new[] { "header", "0|start|37618423|55751244", "1|end|37500000|55700000" });
         var list = new List<PointD>();
         string sent = Ui.Sent(() => Edit(list,
