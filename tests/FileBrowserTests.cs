@@ -68,13 +68,22 @@ public class FileBrowserTests
         Assert.Equal(Path.Combine(root, "old.wps"), browser.ResultData);
     }
 
-    [Fact]
-    public void BackGoesFromDriveRootToDriveListThenCancels()
+    [Theory]
+    [InlineData(FileBrowserMode.Load)]
+    [InlineData(FileBrowserMode.Save)]
+    public void BackGoesFromDriveRootToDriveListWhereNothingIsChosenOrCreatedThenCancels(FileBrowserMode mode)
     {
         string header = null;
         string[] drives = null;
-        FileBrowser browser = Browse(Path.GetPathRoot(root), FileBrowserMode.Load,
+        FileBrowser browser = Browse(Path.GetPathRoot(root), mode,
             f => Ui.Click(f, "BACK"),
+            f =>
+            {
+                Ui.Find<ListBox>(f, "MAINPANEL").SelectedIndex = 0;
+                Ui.Click(f, "LOAD");
+                Ui.Click(f, "CREATEFOLDER");
+                Ui.Click(f, "CREATE");
+            },
             f =>
             {
                 header = Ui.Find(f, "LISTHEADER").Text;

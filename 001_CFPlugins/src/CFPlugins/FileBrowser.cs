@@ -269,8 +269,9 @@ namespace CFPlugins
 
         private void CREATEFOLDER_Click(object sender, MouseEventArgs e)
         {
-            // Folders can be created only in save mode.
-            if (IsLoad) return;
+            // Folders can be created only in save mode, and only inside a folder, not at the
+            // drive list.
+            if (IsLoad || currentFolder.Equals(string.Empty)) return;
 
             string txt;
             string info;
@@ -352,6 +353,9 @@ namespace CFPlugins
         {
             try
             {
+                // At the drive list the rows are drives and not paths, so nothing is chosen.
+                if (currentFolder.Equals(string.Empty)) return;
+
                 if (IsLoad)
                 {
                     // With returnfolder set, the current folder is returned whatever row is
@@ -387,9 +391,9 @@ namespace CFPlugins
 
         private void CREATE_Click(object sender, MouseEventArgs e)
         {
-            // A new file name can be entered only in save mode; the file itself is not created
-            // here, only its path is returned.
-            if (IsLoad) return;
+            // A new file name can be entered only in save mode and inside a folder; the file
+            // itself is not created here, only its path is returned.
+            if (IsLoad || currentFolder.Equals(string.Empty)) return;
 
             string txt;
             string info;
@@ -417,6 +421,10 @@ namespace CFPlugins
                             return;
                         }
                     }
+
+                    // A name that is already taken asks before it is returned for overwriting.
+                    if (File.Exists(Path.Combine(currentFolder, txt)) && CF_systemDisplayDialog(
+                        CF_Dialogs.ConfirmationDialog, TranslateText("OVERWRITE")) != DialogResult.OK) return;
 
                     _resultdata = Path.Combine(currentFolder, txt);
 
