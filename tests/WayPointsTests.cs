@@ -48,6 +48,8 @@ public class WayPointsTests
         Assert.Equal(new[] { "55.751244 37.618423", "55.7 37.5" }, rows);
         Assert.Equal("1/2", count);
         Assert.Equal(DialogResult.OK, editor.DialogResult);
+        // The loaded file is closed again, so it can be opened for writing alone.
+        new FileStream(Path.Combine(Ui.Favourites, "job.wps"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 
     [Fact]

@@ -268,10 +268,9 @@ namespace CFPlugins
                                 index++;
                             }
                         }
-                        // Setting index 0 on an empty file makes the listbox throw. The catch
-                        // below then reports a read error, although the list has already been
-                        // cleared.
-                        LBWAYPOINTS.SelectedIndex = 0;
+                        // An empty file, as saving an empty list writes, loads as an empty list
+                        // with nothing selected.
+                        if (this.waypoints.Count > 0) LBWAYPOINTS.SelectedIndex = 0;
                         LBWAYPOINTS.Refresh();
                         UpdateLBWAYPOINTSListCount();
                         UpdateListHeader();
@@ -290,6 +289,9 @@ namespace CFPlugins
                     }
 
                 }
+
+                fbrowser.Close();
+                fbrowser.Dispose();
             }
             catch (Exception ex)
             {
@@ -344,6 +346,9 @@ namespace CFPlugins
                         fstream.Dispose();
                     }
                 }
+
+                fbrowser.Close();
+                fbrowser.Dispose();
             }
             catch (Exception ex)
             {
