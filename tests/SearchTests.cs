@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using CFPlugins;
@@ -59,6 +60,21 @@ public class SearchTests
         });
 
         Assert.Equal(Ui.Code(Messages.SearchString) + "|Tverskaya", sent);
+    }
+
+    [Fact]
+    public void ClientThatHasGoneIsSkippedAndTheRestStillGetTheMessage()
+    {
+        var gone = new PipeServer.PipeServer.Client { stream = new FileStream(Path.GetTempFileName(), FileMode.Create) };
+        gone.stream.Close();
+        string sent = Ui.Sent(() =>
+        {
+            lock (Ui.Clients) Ui.Clients.Insert(0, gone);
+            try { pgs.RouteCancel(); }
+            finally { lock (Ui.Clients) Ui.Clients.Remove(gone); }
+        });
+
+        Assert.Equal(Ui.Code(Messages.RouteCancel), sent);
     }
 
     [Fact]

@@ -147,6 +147,16 @@ static class Ui
         }
     }
 
+    /// <summary>The pipe server's own list of connected clients.</summary>
+    public static List<PipeServer.PipeServer.Client> Clients
+    {
+        get
+        {
+            return (List<PipeServer.PipeServer.Client>)typeof(PipeServer.PipeServer)
+                .GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server);
+        }
+    }
+
     /// <summary>
     /// What pgs sends to PGS while act runs, read from a client in the pipe server's own list.
     /// </summary>
@@ -154,8 +164,7 @@ static class Ui
     {
         string file = Path.GetTempFileName();
         var client = new PipeServer.PipeServer.Client { stream = new FileStream(file, FileMode.Create) };
-        var clients = (List<PipeServer.PipeServer.Client>)typeof(PipeServer.PipeServer)
-            .GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server);
+        var clients = Clients;
         lock (clients) clients.Add(client);
         try { act(); }
         finally

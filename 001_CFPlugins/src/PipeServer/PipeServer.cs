@@ -1,6 +1,7 @@
 using System;
 using System.Security.AccessControl;
 using System.IO;
+using System.IO.Pipes;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Text;
@@ -21,6 +22,7 @@ namespace PipeServer
         public const uint DUPLEX = (0x00000003);
         public const uint FILE_FLAG_OVERLAPPED = 0x40000000;
         public const int BUFFER_SIZE = 1024;
+        public const int ERROR_PIPE_CONNECTED = 535;
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern SafeFileHandle CreateNamedPipe(
          String pipeName,
@@ -71,8 +73,9 @@ namespace PipeServer
             CFPlugins.CFPOCKETGIS.WriteLog("Starting PipeServer");
             // Spawn a new thread which will listen for connections
             listenThread = new Thread(new ThreadStart(ListenForClients));
-            listenThread.Start();
+            // Set before the thread starts, so a loop that ends at once leaves it false.
             _running = true;
+            listenThread.Start();
         }
 
         public bool Running { get { return _running; } }
@@ -101,18 +104,26 @@ namespace PipeServer
                 if (clientHandle.IsInvalid)
                 {
                     // Exit will it auto stops listening, better to disconnect nicely first
+                    _running = false;
                     return;
                 }
 
                 int success = ConnectNamedPipe(clientHandle, IntPtr.Zero);
-                if (success == 0)
+                // A client that connected before the call makes it return 0 with
+                // ERROR_PIPE_CONNECTED, and that pipe is connected all the same.
+                if (success == 0 && Marshal.GetLastWin32Error() != ERROR_PIPE_CONNECTED)
                 {
                     // Exit will it auto stops listening, better to disconnect nicely first
+                    clientHandle.Close();
+                    _running = false;
                     return;
                 }
 
                 Client c = new Client();
                 c.handle = clientHandle;
+                // The stream exists before the client is listed, so SendMessage can write to it
+                // at once. isAsync is true to match FILE_FLAG_OVERLAPPED on the pipe handle.
+                c.stream = new FileStream(c.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
                 lock (clients)
                 {
                     clients.Add(c);
@@ -125,6 +136,7 @@ namespace PipeServer
                 readThread.Start(c);
             }
 
+            _running = false;
             CFPlugins.CFPOCKETGIS.WriteLog("PipeServer: ListenForClients loop exited");
         }
 
@@ -133,8 +145,6 @@ namespace PipeServer
             CFPlugins.CFPOCKETGIS.WriteLog("PipeServer: Client connected. Starting Read loop");
 
             Client c = (Client)clientObj;
-            // isAsync is true to match FILE_FLAG_OVERLAPPED on the pipe handle.
-            c.stream = new FileStream(c.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
             byte[] buffer = new byte[BUFFER_SIZE];
             ASCIIEncoding encoder = new ASCIIEncoding();
 
@@ -186,8 +196,16 @@ namespace PipeServer
 
                 foreach (Client client in clients)
                 {
-                    client.stream.Write(messageBuffer, 0, messageBuffer.Length);
-                    client.stream.Flush();
+                    try
+                    {
+                        client.stream.Write(messageBuffer, 0, messageBuffer.Length);
+                        client.stream.Flush();
+                    }
+                    catch
+                    {
+                        // The client has gone; its reader thread removes it, and the rest still
+                        // get the message.
+                    }
                 }
             }
         }
@@ -195,8 +213,21 @@ namespace PipeServer
         public void Stop()
         {
             CFPlugins.CFPOCKETGIS.WriteLog("Stopping PipeServer");
-            // This only sets the flag; the listen loop checks it at the top of its next pass.
+            // The listen loop checks the flag at the top of its next pass. While it waits in
+            // ConnectNamedPipe, a client of the server's own connects to wake it.
             _needToStop = true;
+            if (listenThread != null && listenThread.IsAlive)
+            {
+                try
+                {
+                    using (NamedPipeClientStream wake = new NamedPipeClientStream(".", Path.GetFileName(PIPENAME)))
+                        wake.Connect(1000);
+                }
+                catch
+                {
+                    // The loop has ended in the meantime.
+                }
+            }
         }
     }
 }
