@@ -576,10 +576,7 @@ namespace CFPlugins
                 {
                     int index = LBWAYPOINTS.SelectedIndex;
                     
-                    PointD pTmp = new PointD();
-                    // The new PointD is overwritten immediately. Only the moved element matters
-                    // here.
-                    pTmp = waypoints[index];
+                    PointD pTmp = waypoints[index];
                     waypoints.RemoveAt(index);
                     // Remove then insert at index+1 swaps the selected point with the one below
                     // it. The guard above excludes the last row, so index+1 is always in range.
@@ -612,8 +609,7 @@ namespace CFPlugins
                 {
                     int index = LBWAYPOINTS.SelectedIndex;
 
-                    PointD pTmp = new PointD();
-                    pTmp = waypoints[index];
+                    PointD pTmp = waypoints[index];
                     waypoints.RemoveAt(index);
                     // This mirrors the move down. The guard SelectedIndex > 0 keeps index-1 within
                     // range.
@@ -673,11 +669,10 @@ namespace CFPlugins
                     // the new name, which may be empty.
                     if (CF_systemDisplayDialog(CF_Dialogs.OSK, TranslateText("EDITWAYPOINT"), LBWAYPOINTS.SelectedItem.Text, ref result, ref resulttext) == DialogResult.OK)
                     {
-                        PointD pTmp = new PointD();
                         // The renamed copy is inserted at the selected index, which pushes the old
                         // entry one place down. The old entry is then removed at index+1, so the
                         // list length is unchanged.
-                        pTmp = waypoints[LBWAYPOINTS.SelectedIndex];
+                        PointD pTmp = waypoints[LBWAYPOINTS.SelectedIndex];
                         pTmp.Name = result;
 
                         waypoints.Insert(LBWAYPOINTS.SelectedIndex, pTmp);
