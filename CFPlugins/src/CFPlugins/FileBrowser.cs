@@ -148,8 +148,8 @@ namespace CFPlugins
 
                 MAINPANEL.ListImages = f_Images;
 
-                // The drive array is captured once, and vis is filled in the same order, so di[i],
-                // vis[i] and list row i refer to the same drive.
+                // The drive array is captured once, and volumeTypes is filled in the same order, so
+                // di[i], volumeTypes[i] and list row i refer to the same drive.
                 di = DriveInfo.GetDrives();
 
                 ArrayList tmpimages = new ArrayList();
@@ -159,7 +159,7 @@ namespace CFPlugins
                     // Each drive root name, such as "C:\" or "/", is taken as it is written.
                     vi = new vinfo(new Uri(ddi.Name, UriKind.RelativeOrAbsolute));
                     tmpimages.Add(vi.LargeIcon.ToBitmap());
-                    vis.Add(vi.VolumeType.ToString());
+                    volumeTypes.Add(vi.VolumeType.ToString());
                 }
 
                 MAINPANEL.FBListImages = tmpimages;
@@ -616,7 +616,7 @@ namespace CFPlugins
                 {
                     // Drive rows store their index as the value and use it as their image index
                     // into FBListImages.
-                    MAINPANEL.Items.Add(new skinListboxItem(info.Name + " " + vis[counter], counter.ToString(),
+                    MAINPANEL.Items.Add(new skinListboxItem(info.Name + " " + volumeTypes[counter], counter.ToString(),
                         counter, true, true));
                     counter++;
                 }
@@ -631,7 +631,7 @@ namespace CFPlugins
 
         #endregion
 
-        System.Collections.ArrayList vis = new ArrayList();
+        ArrayList volumeTypes = new ArrayList();
         bool showextension = true;
         string extFilter = string.Empty;
     }

@@ -161,7 +161,7 @@ namespace PipeServer
                 catch
                 {
                     // Pipe broken, lets clean up and exit
-                    break; ;
+                    break;
                 }
 
                 // Zero bytes means the client closed its end.
