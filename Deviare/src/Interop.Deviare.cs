@@ -12,7 +12,7 @@ namespace Deviare
     /// object only through the DHookEvents interface it implements.
     /// </summary>
     [ClassInterface(ClassInterfaceType.None)]
-    [TypeLibType(((short)(16)))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public sealed class DHookEvents_SinkHelper : DHookEvents
     {
         
@@ -81,7 +81,7 @@ namespace Deviare
     /// concerns as an extra first argument, so one sink can serve many hooks.
     /// </summary>
     [ClassInterface(ClassInterfaceType.None)]
-    [TypeLibType(((short)(16)))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public sealed class DHooksEvents_SinkHelper : DHooksEvents
     {
         
@@ -134,7 +134,7 @@ namespace Deviare
     /// Forwards loaded-object lifecycle events. Each one is identified only by the integer objId.
     /// </summary>
     [ClassInterface(ClassInterfaceType.None)]
-    [TypeLibType(((short)(16)))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public sealed class DObjLoaderEvents_SinkHelper : DObjLoaderEvents
     {
         
@@ -188,7 +188,7 @@ namespace Deviare
     /// each event is forwarded only while its delegate field is non-null.
     /// </summary>
     [ClassInterface(ClassInterfaceType.None)]
-    [TypeLibType(((short)(16)))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public sealed class DComputerProcessesEvents_SinkHelper : DComputerProcessesEvents
     {
         
