@@ -23,19 +23,19 @@ public class WayPointsTests
     [Fact]
     public void AddsPointsFromCoordinatesSavesAndLoadsThemBack()
     {
-        File.Delete(Path.Combine(Ui.Favourites, "job.wps"));
+        File.Delete(Path.Combine(Ui.Favourites, "trip.wps"));
         var saved = new List<PointD>();
         Edit(saved,
             f => Ui.Click(f, "BTNFROMCOORD"), Ui.Answer("55.751244#37.618423"),
             f => Ui.Click(f, "BTNFROMCOORD"), Ui.Answer("55.700000#37.500000"),
-            f => Ui.Click(f, "BTNSAVELIST"), f => Ui.Click(f, "CREATE"), Ui.Answer("job"),
+            f => Ui.Click(f, "BTNSAVELIST"), f => Ui.Click(f, "CREATE"), Ui.Answer("trip"),
             f => Ui.Click(f, "BTNOK"));
 
         string[] rows = null;
         string count = null;
         var loaded = new List<PointD> { Point("old", 1, 2) };
         WayPoints editor = Edit(loaded,
-            f => Ui.Click(f, "BTNLOADLIST"), Ui.Pick("MAINPANEL", "job", "LOAD"),
+            f => Ui.Click(f, "BTNLOADLIST"), Ui.Pick("MAINPANEL", "trip", "LOAD"),
             f =>
             {
                 rows = Ui.Rows(f, "LBWAYPOINTS");
@@ -49,7 +49,7 @@ public class WayPointsTests
         Assert.Equal("1/2", count);
         Assert.Equal(DialogResult.OK, editor.DialogResult);
         // The loaded file is closed again, so it can be opened for writing alone.
-        new FileStream(Path.Combine(Ui.Favourites, "job.wps"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        new FileStream(Path.Combine(Ui.Favourites, "trip.wps"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 
     [Fact]
